@@ -1,0 +1,5 @@
+public interface AdsListener
+{
+    void OnCompleteVideoWatch();
+    void OnSkippedVideo();
+}
