@@ -16,8 +16,13 @@ public class SettingsScript : MonoBehaviour
         gameController.settingsButton.onClick.AddListener(ShowSavedSettings);
         soundToggle.onValueChanged.AddListener(OnSoundToggled);
         musicToggle.onValueChanged.AddListener(OnMusicToggled);
-        settingsBackButton.onClick.AddListener(() => { gameController.ShowPanel(Utils.PanelType.GamePlayPanel); });
-        howToPlayBackButton.onClick.AddListener(() => { gameController.ShowPanel(Utils.PanelType.GamePlayPanel); });
+        settingsBackButton.onClick.AddListener(ShowGamePlayPanel);
+        howToPlayBackButton.onClick.AddListener(ShowGamePlayPanel);
+    }
+
+    private void ShowGamePlayPanel()
+    {
+        gameController.ShowPanel(Utils.PanelType.GamePlayPanel);
     }
 
     private void ShowSavedSettings()

@@ -123,7 +123,7 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 
-        internal virtual Component Clone()
+        internal Component Clone()
         {
             var clone = (Component)MemberwiseClone();
             if (clone is MonoBehaviour behaviour)
