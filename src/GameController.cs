@@ -643,6 +643,9 @@ public class GameController : MonoBehaviour, AdsListener
         ShowPanel(Utils.PanelType.GamePlayPanel);
         // Restores the saved fire rate and shot damage instead of the starting values.
         InstantiateNewPlayer(true);
+        // A death during "Hold tight" left shooting off and its text shown.
+        keepShooting = true;
+        instructionsText.enabled = false;
         currentState = Utils.GameState.Playing;
         spawnHazardCoroutine = StartCoroutine(SpawnHazards());
     }

@@ -178,6 +178,16 @@ public class GameTests
         Assert.StartsWith("state: ContinuePending\npanels: continue\nbuttons: continue, nothanks\ncountdown: 0.8", Play("wait 0.9"));
         Assert.StartsWith("state: Playing\npanels: gameplay\nbuttons: pause\n", Play("click continue"));
         Assert.Contains("ship: (0.00, -8.00)", Play("wait 0.1"));
+        // A death during "Hold tight" still brings back a ship that fires.
+        game = Game.Launch();
+        Controller.blockerInitialRowCount = 1;
+        Controller.blockerInitialSpeed = -0.5f;
+        Play("click play", "wait 15.1");
+        Ship.GetComponent<PlayerController>().isShieldActive = false;
+        Die();
+        string screen = Play("click continue", "wait 1");
+        Assert.DoesNotContain("instructions:", screen);
+        Assert.Contains("shot x", screen);
     }
 
     [Fact]
