@@ -249,13 +249,12 @@ public class GameController : MonoBehaviour, AdsListener
         cameraWidth = cameraHeight / Screen.height * Screen.width;
 
         BoxCollider2D collider = prefabs.blocker.gameObject.GetComponent<BoxCollider2D>();
-        float blockerRealWidth = collider.size.x * prefabs.blocker.gameObject.transform.localScale.x;
-        blockerWidth = blockerRealWidth;
+        blockerWidth = collider.size.x * prefabs.blocker.gameObject.transform.localScale.x;
         // Truncation keeps a row inside the screen width; the 0.15 spacing below is not counted,
         // so a full row can be slightly wider than the view.
         noOfBlockersInRow = (int)(cameraWidth / blockerWidth);
         blockersPosArray = new float[noOfBlockersInRow];
-        float distanceBetweenBlockers = blockerRealWidth + 0.15f;
+        float distanceBetweenBlockers = blockerWidth + 0.15f;
 
         if (noOfBlockersInRow % 2 == 0)
         {
@@ -263,7 +262,7 @@ public class GameController : MonoBehaviour, AdsListener
             {
                 // Even count: slots are shifted half a blocker right so the row is centred on x =
                 // 0. With 6 slots of width 2 and gap 0.15, slot 0 sits at -3*2.15+1 = -5.45.
-                blockersPosArray[i] = (i - (noOfBlockersInRow / 2)) * distanceBetweenBlockers +(blockerRealWidth / 2);
+                blockersPosArray[i] = (i - (noOfBlockersInRow / 2)) * distanceBetweenBlockers +(blockerWidth / 2);
             }
         }
         else
@@ -279,8 +278,7 @@ public class GameController : MonoBehaviour, AdsListener
     private void SetBoundrySize()
     {
         BoxCollider2D collider = boundry.GetComponent<BoxCollider2D>();
-        Vector2 size = new Vector2(cameraWidth, cameraHeight);
-        collider.size = size;
+        collider.size = new Vector2(cameraWidth, cameraHeight);
     }
 
     IEnumerator SpawnHazards ()
@@ -425,7 +423,7 @@ public class GameController : MonoBehaviour, AdsListener
 
     private void SpawnSingleBlocker(float xPos, bool isDestroyable)
     {
-        Vector2 spawnPosition = new Vector2(xPos, cameraHeight / 2 + 0);
+        Vector2 spawnPosition = new Vector2(xPos, cameraHeight / 2);
         GameObject blocker = Instantiate(prefabs.blocker, spawnPosition, Quaternion.identity);
         BlockerScript ts = blocker.GetComponent<BlockerScript>();
         ts.SetBlockerType(isDestroyable ? Utils.BlockerType.Destroyable : Utils.BlockerType.NonDestroyable);
@@ -439,7 +437,7 @@ public class GameController : MonoBehaviour, AdsListener
     private void SpawnPowerStar(Utils.PowerUpType type)
     {
         Vector2 spawnPosition = new Vector2
-            (Random.Range(blockersPosArray[0], blockersPosArray[blockersPosArray.Length - 1]), cameraHeight / 2 + 0);
+            (Random.Range(blockersPosArray[0], blockersPosArray[blockersPosArray.Length - 1]), cameraHeight / 2);
         GameObject powerStar = Instantiate(prefabs.powerStar, spawnPosition, Quaternion.identity);
         powerStar.GetComponent<PowerStarScript>().SetPowerUpType(type);
         // Stars fall between blockerInitialSpeed-10 and blockerInitialSpeed; with the default -5
@@ -464,7 +462,7 @@ public class GameController : MonoBehaviour, AdsListener
 
     private void InstantiateNewPlayer(bool isFromContinue)
     {
-        Vector2 playerSpawnPosition = new Vector2(0, -13.0f + 0);
+        Vector2 playerSpawnPosition = new Vector2(0, -13.0f);
         GameObject palyer = Instantiate(prefabs.player, playerSpawnPosition, Quaternion.identity);
         if (null != palyer)
         {
@@ -476,8 +474,7 @@ public class GameController : MonoBehaviour, AdsListener
         }
         // Horizontal limit comes from half the orthographic size minus 1, not from cameraWidth.
         float xLimit = (gameCamera.orthographicSize / 2) - 1.0f;
-        float xMin = -1 * xLimit;
-        currentPlayerController.SetAxisMovementLimits(xMin, xLimit);
+        currentPlayerController.SetAxisMovementLimits(-xLimit, xLimit);
 
         if (isFromContinue)
         {
@@ -707,7 +704,7 @@ public class GameController : MonoBehaviour, AdsListener
         else
         {
             // Seeds the key with "0" so later Convert calls have a number to parse.
-            PlayerPrefs.SetString(Utils.StaticStrings.Key_BestScore, ("0").ToString());
+            PlayerPrefs.SetString(Utils.StaticStrings.Key_BestScore, "0");
             bestScoreText.enabled = false;
         }
     }
