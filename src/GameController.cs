@@ -119,7 +119,7 @@ public class GameController : MonoBehaviour, AdsListener
         SetInitialValues();
 
         //settig boundry
-        SetBoundrySize();
+        SetBoundarySize();
 
         //setting up onclick listeners
         SetClickEvents();
@@ -191,9 +191,9 @@ public class GameController : MonoBehaviour, AdsListener
             else
             {
                 continueRemainingTime -= Time.deltaTime;
-                float percentageRemaing = continueRemainingTime / continueGameTimerDuration;
-                continueTimerSlider.value = percentageRemaing;
-                continueTimerSliderFillImage.color = Color.Lerp(Color.red, Color.white, percentageRemaing);
+                float percentageRemaining = continueRemainingTime / continueGameTimerDuration;
+                continueTimerSlider.value = percentageRemaining;
+                continueTimerSliderFillImage.color = Color.Lerp(Color.red, Color.white, percentageRemaining);
             }
         }
     }
@@ -275,7 +275,7 @@ public class GameController : MonoBehaviour, AdsListener
         }
     }
 
-    private void SetBoundrySize()
+    private void SetBoundarySize()
     {
         BoxCollider2D collider = boundry.GetComponent<BoxCollider2D>();
         collider.size = new Vector2(cameraWidth, cameraHeight);
@@ -298,7 +298,7 @@ public class GameController : MonoBehaviour, AdsListener
 		{
             // Random.Range with ints excludes the upper bound, so the last row of a wave never
             // gets a power star; with 5 rows the pick is 0 to 3.
-            int randomForShiledStarFall = Random.Range(0, currentBlockersRowCount - 1);
+            int randomForShieldStarFall = Random.Range(0, currentBlockersRowCount - 1);
             int randomForKillAllStarFall = Random.Range(0, currentBlockersRowCount - 1);
 
             for (int i = 0; i < currentBlockersRowCount; i++)
@@ -320,7 +320,7 @@ public class GameController : MonoBehaviour, AdsListener
 				}
 
                 //increase shield power with frequency between wave length
-                if (i == randomForShiledStarFall)
+                if (i == randomForShieldStarFall)
                 {
                     if (!currentPlayerController.isShieldActive)
                     {
@@ -425,12 +425,12 @@ public class GameController : MonoBehaviour, AdsListener
     {
         Vector2 spawnPosition = new Vector2(xPos, cameraHeight / 2);
         GameObject blocker = Instantiate(prefabs.blocker, spawnPosition, Quaternion.identity);
-        BlockerScript ts = blocker.GetComponent<BlockerScript>();
-        ts.SetBlockerType(isDestroyable ? Utils.BlockerType.Destroyable : Utils.BlockerType.NonDestroyable);
+        BlockerScript blockerScript = blocker.GetComponent<BlockerScript>();
+        blockerScript.SetBlockerType(isDestroyable ? Utils.BlockerType.Destroyable : Utils.BlockerType.NonDestroyable);
         if (isDestroyable)
         {
             // Int Random.Range excludes the max, so health is min to max-1.
-            ts.Health = Random.Range(currentMinBlockerHealth, currentMaxBlockerHealth);
+            blockerScript.Health = Random.Range(currentMinBlockerHealth, currentMaxBlockerHealth);
         }
     }
 
@@ -463,10 +463,10 @@ public class GameController : MonoBehaviour, AdsListener
     private void InstantiateNewPlayer(bool isFromContinue)
     {
         Vector2 playerSpawnPosition = new Vector2(0, -13.0f);
-        GameObject palyer = Instantiate(prefabs.player, playerSpawnPosition, Quaternion.identity);
-        if (null != palyer)
+        GameObject player = Instantiate(prefabs.player, playerSpawnPosition, Quaternion.identity);
+        if (null != player)
         {
-            currentPlayerController = palyer.GetComponent<PlayerController>();
+            currentPlayerController = player.GetComponent<PlayerController>();
         }
         if (null == currentPlayerController)
         {

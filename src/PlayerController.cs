@@ -52,16 +52,16 @@ public class PlayerController : MonoBehaviour
             if (Input.touchCount > 0)
             {
                 Vector2 touchPos = Input.GetTouch(0).position;
-                Vector2 touchWordlPosition = Camera.main.ScreenToWorldPoint(touchPos);
+                Vector2 touchWorldPosition = Camera.main.ScreenToWorldPoint(touchPos);
                 // A 0.2 dead zone stops the ship from jittering when the finger is directly above
                 // it.
-                if (Mathf.Abs(touchWordlPosition.x - transform.position.x) > 0.2f)
+                if (Mathf.Abs(touchWorldPosition.x - transform.position.x) > 0.2f)
                 {
-                    if (touchWordlPosition.x < transform.position.x)
+                    if (touchWorldPosition.x < transform.position.x)
                     {
                         moveHorizontal = -1.0f;
                     }
-                    else if (touchWordlPosition.x > transform.position.x)
+                    else if (touchWorldPosition.x > transform.position.x)
                     {
                         moveHorizontal = 1.0f;
                     }
